@@ -1,0 +1,6 @@
+namespace Zalrivel.MultifactorAuthentication.Business.Providers
+{
+    public abstract class ConfigurationBase
+    {
+    }
+}

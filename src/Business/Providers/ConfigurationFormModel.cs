@@ -1,0 +1,6 @@
+namespace Zalrivel.MultifactorAuthentication.Business.Providers
+{
+    public class ConfigurationFormModel
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Zalrivel.MultifactorAuthentication
+{
+    public class Resources
+    {
+        #region Constructors
+        public Resources()
+        {
+        }
+        #endregion
+    }
+}
