@@ -1,0 +1,9 @@
+using System;
+
+namespace Zalrivel.Sitefinity.Utils.Objects.Interfaces
+{
+    public interface IDateUtils
+    {
+        DateTime GetUtcNow();
+    }
+}

@@ -1,0 +1,9 @@
+using Telerik.Sitefinity.Security.Claims;
+
+namespace Zalrivel.Sitefinity.Utils.Security.Interfaces
+{
+    public interface IClaimsManagerWrapper
+    {
+        SitefinityIdentity GetCurrentIdentity();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zalrivel.Sitefinity.Utils.Security.Interfaces
+{
+    public interface IUserLogout
+    {
+        void LogOut();
+    }
+}
