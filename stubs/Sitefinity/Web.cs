@@ -116,7 +116,12 @@ namespace Telerik.Sitefinity.Web
                     {
                         if (SecurityManager.AuthenticateUser(null, request.Form["UserName"], request.Form["Password"], false, out _) == UserLoggingReason.Success)
                         {
-                            response.Redirect(returnUrl != null && returnUrl.StartsWith("/") ? returnUrl : "/Sitefinity", false);
+                            // A subscriber to the login may have sent the user on already.
+                            if (!response.IsRequestBeingRedirected)
+                            {
+                                response.Redirect(returnUrl != null && returnUrl.StartsWith("/") ? returnUrl : "/Sitefinity", false);
+                            }
+
                             break;
                         }
 

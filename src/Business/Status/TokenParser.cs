@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using System.Text;
 using System.Web.Security;
 using Zalrivel.MultifactorAuthentication.Business.Status.Interfaces;
@@ -15,12 +16,22 @@ namespace Zalrivel.MultifactorAuthentication.Business.Status
             _jsonProvider = jsonProvider;
         }
 
+        /// <summary>
+        /// Returns null for a token that can't be read, which ValidateToken refuses.
+        /// </summary>
         public UserInfoToken ParseToken(string token)
         {
-            var tokenBytes = Convert.FromBase64String(token);
-            var tokenJsonBytes = MachineKey.Unprotect(tokenBytes, "User ID");
-            var tokenJson = Encoding.UTF8.GetString(tokenJsonBytes);
-            return _jsonProvider.Decode<UserInfoToken>(tokenJson);
+            try
+            {
+                var tokenBytes = Convert.FromBase64String(token);
+                var tokenJsonBytes = MachineKey.Unprotect(tokenBytes, "User ID");
+                var tokenJson = Encoding.UTF8.GetString(tokenJsonBytes);
+                return _jsonProvider.Decode<UserInfoToken>(tokenJson);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is CryptographicException)
+            {
+                return null;
+            }
         }
 
         public bool ValidateToken(UserInfoToken token)

@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.Net.Configuration;
 using System.Net.Mail;
 using Zalrivel.Sitefinity.Utils.Emails.Interfaces;
 
@@ -14,8 +16,10 @@ namespace Zalrivel.Sitefinity.Utils.Emails
         {
             args = args ?? throw new ArgumentNullException(nameof(args));
 
-            using (var message = new MailMessage { Subject = args.Subject, Body = args.Body, IsBodyHtml = args.IsHtml })
-            using (var client = new SmtpClient())
+            var settings = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+
+            using (var message = new MailMessage { From = new MailAddress(settings.From), Subject = args.Subject, Body = args.Body, IsBodyHtml = args.IsHtml })
+            using (var client = new SmtpClient { DeliveryMethod = settings.DeliveryMethod, PickupDirectoryLocation = settings.SpecifiedPickupDirectory.PickupDirectoryLocation })
             {
                 foreach (var address in args.ToAddresses)
                 {
