@@ -59,8 +59,9 @@ namespace Zalrivel.MultifactorAuthentication.Tests
             var controller = Get<T>();
             var routes = new RouteCollection();
             routes.MapRoute("Widgets", "{controller}/{action}", new { action = "Index" });
-            var context = new HttpContextWrapper(HttpContext.Current);
-            var requestContext = new RequestContext(context, routes.GetRouteData(context));
+            var routeData = new RouteData();
+            routeData.Values["controller"] = typeof(T).Name.Substring(0, typeof(T).Name.Length - "Controller".Length);
+            var requestContext = new RequestContext(new HttpContextWrapper(HttpContext.Current), routeData);
             controller.ControllerContext = new ControllerContext(requestContext, controller);
             controller.Url = new UrlHelper(requestContext, routes);
             return controller;
@@ -73,11 +74,12 @@ namespace Zalrivel.MultifactorAuthentication.Tests
         }
 
         /// <summary>
-        /// Signs the user in at /Sitefinity/Login and returns where the site sends them.
+        /// Signs the user in, at /Sitefinity/Login unless another URL is given, and returns where the
+        /// site sends them; the response's cookies stay in HttpContext.Current.
         /// </summary>
-        public static string SignIn(User user, HttpCookieCollection cookies = null)
+        public static string SignIn(User user, HttpCookieCollection cookies = null, string url = "/Sitefinity/Login?ReturnUrl=%2FPages")
         {
-            Request("/Sitefinity/Login?ReturnUrl=%2FPages", "", cookies);
+            Request(url, "", cookies);
             SecurityManager.AuthenticateUser(null, user.UserName, "password", false, out _);
             return HttpContext.Current.Response.RedirectLocation;
         }
