@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Web;
 using System.Web.Security;
 using Xunit;
 using Zalrivel.MultifactorAuthentication.Business.AuthenticatorApp.Interfaces;
@@ -86,6 +88,26 @@ namespace Zalrivel.MultifactorAuthentication.Tests
             Assert.True(app.ValidatePin("0123456789abcdef", Site.Totp(setup.ManualEntryKey, DateTime.UtcNow)));
             Assert.True(app.ValidatePin("0123456789abcdef", Site.Totp(setup.ManualEntryKey, DateTime.UtcNow.AddSeconds(-30))));
             Assert.False(app.ValidatePin("0123456789abcdef", Site.Totp(setup.ManualEntryKey, DateTime.UtcNow.AddMinutes(-5))));
+        }
+
+        private class ZeroRememberMfaDays : IAppSettings
+        {
+            public IReadOnlyList<MultifactorModes> EnabledModes => null;
+            public IReadOnlyList<string> MfaVerificationDisabledUrls => null;
+            public IReadOnlyList<string> MfaVerificationDisabledUsers => null;
+            public bool MfaVerificationDisabled => false;
+            public int RememberMfaDays => 0;
+        }
+
+        [Fact]
+        public void DeviceIsRememberedForTheSetDaysAndNotAtZero()
+        {
+            var context = Site.Request("/ZalrivelTFA/Verification");
+            new RememberMfa(new HttpContextWrapper(context), new ZeroRememberMfaDays(), Site.Get<IDateUtils>(), Site.Get<IEncryption>()).SetMfaPassed("a@example.com");
+            Assert.Empty(context.Response.Cookies.AllKeys);
+
+            Site.Get<IRememberMfa>().SetMfaPassed("a@example.com");
+            Assert.InRange(context.Response.Cookies["enq.emfamem"].Expires, DateTime.UtcNow.AddDays(29.9), DateTime.UtcNow.AddDays(30));
         }
 
         [Fact]

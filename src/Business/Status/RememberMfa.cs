@@ -37,13 +37,14 @@ namespace Zalrivel.MultifactorAuthentication.Business.Status
 
         public void SetMfaPassed(string email)
         {
-            var cookieCollection = _context.Response.Cookies;
-            var cookie = cookieCollection[CookieName];
             if (_appSettings.RememberMfaDays <= 0)
             {
                 return;
             }
-            
+
+            // Reading a response cookie by name adds it, so it is read only once it is to be set.
+            var cookieCollection = _context.Response.Cookies;
+            var cookie = cookieCollection[CookieName];
             if (cookie == null)
             {
                 cookie = new HttpCookie(CookieName);
