@@ -43,7 +43,12 @@ namespace Google.Authenticator
         /// </summary>
         public bool ValidateTwoFactorPIN(string accountSecretKey, string twoFactorCodeFromClient, bool secretIsBase32)
         {
-            var key = secretIsBase32 ? Base32Decode(accountSecretKey) : Encoding.UTF8.GetBytes(accountSecretKey);
+            if (secretIsBase32)
+            {
+                throw new NotSupportedException("Only keys given as text are read here.");
+            }
+
+            var key = Encoding.UTF8.GetBytes(accountSecretKey);
             var step = DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 30;
             return Enumerable.Range(-1, 3).Any(x => GetCode(key, step + x) == twoFactorCodeFromClient?.Trim());
         }
@@ -80,13 +85,6 @@ namespace Google.Authenticator
             }
 
             return result.ToString();
-        }
-
-        private static byte[] Base32Decode(string text)
-        {
-            var bits = String.Concat(text.TrimEnd('=').ToUpperInvariant()
-                .Select(x => Convert.ToString(Base32Alphabet.IndexOf(x), 2).PadLeft(5, '0')));
-            return Enumerable.Range(0, bits.Length / 8).Select(x => Convert.ToByte(bits.Substring(x * 8, 8), 2)).ToArray();
         }
     }
 }

@@ -9,9 +9,11 @@ using Ninject.Syntax;
 
 namespace Ninject
 {
+    /// <summary>
+    /// What a binding's method is called with.
+    /// </summary>
     public interface IContext
     {
-        IKernel Kernel { get; }
     }
 
     public interface IKernel
@@ -40,8 +42,6 @@ namespace Ninject
                 module.OnLoad(this);
             }
         }
-
-        public IKernel Kernel => this;
 
         public BindingSyntax<T> Bind<T>() => new BindingSyntax<T>(Add(typeof(T)));
 

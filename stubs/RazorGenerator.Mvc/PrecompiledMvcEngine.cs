@@ -15,7 +15,6 @@ namespace RazorGenerator.Mvc
         {
             ViewLocationFormats = new[] { "~/Mvc/Views/{1}/{0}.cshtml", "~/Mvc/Views/Shared/{0}.cshtml" };
             PartialViewLocationFormats = ViewLocationFormats;
-            MasterLocationFormats = ViewLocationFormats;
         }
 
         public bool UsePhysicalViewsIfNewer { get; set; }

@@ -81,8 +81,7 @@ namespace Telerik.Sitefinity.Services
 
     public enum StartupType
     {
-        OnApplicationStart,
-        Manual
+        OnApplicationStart
     }
 
     public class SystemConfig : ConfigSection

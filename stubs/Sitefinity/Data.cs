@@ -53,8 +53,6 @@ namespace Telerik.Sitefinity.Model
         }
 
         public static implicit operator string(Lstring value) => value?._value;
-
-        public override string ToString() => _value;
     }
 }
 
