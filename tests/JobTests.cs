@@ -189,6 +189,28 @@ namespace Zalrivel.MultifactorAuthentication.Tests
             Assert.Equal("/Pages", ((RedirectResult)SaveConfig(cookies, "NewSecretKey=other", "/Pages")).Url);
             Assert.Equal("Index", ((RedirectToRouteResult)SaveConfig(cookies, "NewSecretKey=other", "http://example.com/")).RouteValues["action"]);
             Assert.True(AppSetup(cookies).PreviouslyConfigured);
+
+            System.Web.Helpers.AntiForgery.GetTokens(null, out var cookieToken, out var formToken);
+            string Invoke(string form)
+            {
+                Site.Request("/MultifactorConfiguration/SaveConfig", "MultifactorSMSPhone=5550001&MultifactorySMSCarrierDomain=txt.example.net" + form, cookies);
+                var controller = Site.Controller<MultifactorConfigurationController>();
+                controller.ActionInvoker.InvokeAction(controller.ControllerContext, "SaveConfig");
+                return HttpContext.Current.Response.RedirectLocation;
+            }
+
+            string Phone()
+            {
+                Site.Request("/MultifactorConfiguration", null, cookies);
+                var model = (MultifactorConfigurationModel)((ViewResult)Site.Controller<MultifactorConfigurationController>().Index()).Model;
+                return model.EnabledConfigurationModelsByProviders.Values.OfType<SMSConfigurationFormModel>().Single().Phone;
+            }
+
+            Assert.Throws<HttpAntiForgeryException>(() => Invoke(""));
+            Assert.True(String.IsNullOrEmpty(Phone()));
+            cookies.Add(new HttpCookie(System.Web.Helpers.AntiForgeryConfig.CookieName, cookieToken));
+            Assert.Equal("/Pages", Invoke("&ReturnUrl=%2FPages&__RequestVerificationToken=" + formToken));
+            Assert.Equal("5550001", Phone());
             var token = Site.Token(Site.SignIn(user));
             var code = Site.Totp(app.ManualEntryKey, DateTime.UtcNow);
             Assert.IsType<RedirectResult>(Post("Verification", new MultifactorLoginModel { Token = token, MultifactorModeId = 0, SecurityCode = code }));

@@ -50,6 +50,7 @@ namespace Zalrivel.MultifactorAuthentication.Mvc.Controllers
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult SaveConfig(MultifactorConfigurationModel model)
         {
             using (new NoSecurityScope(_sitefinityManagerFactory.GetManager<Telerik.Sitefinity.DynamicModules.DynamicModuleManager>()))
