@@ -6,7 +6,7 @@ namespace Zalrivel.MultifactorAuthentication.Business.Settings
     public class ModeSettingParser : Interfaces.IModeSettingParser
     {
         private static object _lock = new object();
-        private static IList<MultifactorModes> _cachedList = null;
+        private static volatile IList<MultifactorModes> _cachedList = null;
 
         public IList<MultifactorModes> GetListFromIdString(string idString)
         {
@@ -24,14 +24,16 @@ namespace Zalrivel.MultifactorAuthentication.Business.Settings
 
                 idString = (idString ?? "").Trim();
 
-                _cachedList = new List<MultifactorModes>();
+                var list = new List<MultifactorModes>();
                 foreach (var value in idString.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     if (int.TryParse(value.Trim(), out var modeInt) && Enum.IsDefined(typeof(MultifactorModes), modeInt))
                     {
-                        _cachedList.Add((MultifactorModes)modeInt);
+                        list.Add((MultifactorModes)modeInt);
                     }
                 }
+
+                _cachedList = list;
             }
             
 
