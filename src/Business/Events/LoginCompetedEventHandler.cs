@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.Security;
 using Zalrivel.MultifactorAuthentication.Business.Events.Interfaces;
 using Zalrivel.MultifactorAuthentication.Business.Providers.Interfaces;
+using Zalrivel.MultifactorAuthentication.Business.Settings;
 using Zalrivel.MultifactorAuthentication.Business.Settings.Interfaces;
 using Zalrivel.MultifactorAuthentication.Business.Status;
 using Zalrivel.MultifactorAuthentication.Business.Status.Interfaces;
@@ -108,7 +109,7 @@ namespace Zalrivel.MultifactorAuthentication.Business.Events
             };
 
             var tokenJson = _jsonProvider.Encode(token);
-            var protectedTokenJson = Convert.ToBase64String(MachineKey.Protect(System.Text.Encoding.UTF8.GetBytes(tokenJson), "User ID"));
+            var protectedTokenJson = Convert.ToBase64String(MachineKey.Protect(System.Text.Encoding.UTF8.GetBytes(tokenJson), ProtectionPurposes.UserId));
             _multifactorStatus.SetSuccess(true, user);
             
             // Prevent "nofailure" mode from allowing MFA to be bypassed

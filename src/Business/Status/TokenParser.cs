@@ -2,6 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web.Security;
+using Zalrivel.MultifactorAuthentication.Business.Settings;
 using Zalrivel.MultifactorAuthentication.Business.Status.Interfaces;
 using Zalrivel.Sitefinity.Utils.Objects.Interfaces;
 
@@ -24,7 +25,7 @@ namespace Zalrivel.MultifactorAuthentication.Business.Status
             try
             {
                 var tokenBytes = Convert.FromBase64String(token);
-                var tokenJsonBytes = MachineKey.Unprotect(tokenBytes, "User ID");
+                var tokenJsonBytes = MachineKey.Unprotect(tokenBytes, ProtectionPurposes.UserId);
                 var tokenJson = Encoding.UTF8.GetString(tokenJsonBytes);
                 return _jsonProvider.Decode<UserInfoToken>(tokenJson);
             }
