@@ -147,12 +147,12 @@ namespace Zalrivel.MultifactorAuthentication.Mvc.Controllers
             }
 
             model.EnabledProviders = _providerFactory.GetConfiguredProviders(user);
-            var module = model.EnabledProviders.FirstOrDefault(x => (int)x.Mode == model.MultifactorModeId);
-            if (!model.EnabledProviders.Any() || module == null)
+            var provider = model.EnabledProviders.FirstOrDefault(x => (int)x.Mode == model.MultifactorModeId);
+            if (!model.EnabledProviders.Any() || provider == null)
             {
                 return HttpNotFound();
             }
-            module.PrepareUserTest(user, _request.ServerVariables["HTTP_HOST"], _request.UserHostAddress);
+            provider.PrepareUserTest(user, _request.ServerVariables["HTTP_HOST"], _request.UserHostAddress);
             return View(model);
         }
         
@@ -185,7 +185,7 @@ namespace Zalrivel.MultifactorAuthentication.Mvc.Controllers
             }
 
             model.EnabledProviders = _providerFactory.GetConfiguredProviders(user);
-            var module = model.EnabledProviders.FirstOrDefault(x => (int)x.Mode == model.MultifactorModeId);
+            var provider = model.EnabledProviders.FirstOrDefault(x => (int)x.Mode == model.MultifactorModeId);
 
             if (string.IsNullOrWhiteSpace(model.SecurityCode))
             {
@@ -193,12 +193,12 @@ namespace Zalrivel.MultifactorAuthentication.Mvc.Controllers
                 return View("Step3", model);
             }
 
-            if (module == null)
+            if (provider == null)
             {
                 return HttpNotFound();
             }
 
-            if (!module.Validate(user, model.SecurityCode))
+            if (!provider.Validate(user, model.SecurityCode))
             {
                 _multifactorStatus.SetSuccess(false, user);
                 model.Error = InvalidSecurityCode;
