@@ -14,14 +14,14 @@ namespace Zalrivel.MultifactorAuthentication.Business.AuthenticatorApp
     public class GASAuthenticator : IAuthenticatorApp
     {
         private readonly TwoFactorAuthenticator _authenticator;
-        private readonly QRCodeGenerator _qRCodeGenerator;
+        private readonly QRCodeGenerator _qrCodeGenerator;
 
         public GASAuthenticator(
             TwoFactorAuthenticator authenticator,
-            QRCodeGenerator qRCodeGenerator)
+            QRCodeGenerator qrCodeGenerator)
         {
             _authenticator = authenticator;
-            _qRCodeGenerator = qRCodeGenerator;
+            _qrCodeGenerator = qrCodeGenerator;
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Zalrivel.MultifactorAuthentication.Business.AuthenticatorApp
             var qrCodeImageUrl = GetQrUrl(result);
 
             // ECC level Q lets the code still scan with about a quarter of it damaged.
-            var qrCode = _qRCodeGenerator.CreateQrCode(qrCodeImageUrl, QRCodeGenerator.ECCLevel.Q);
+            var qrCode = _qrCodeGenerator.CreateQrCode(qrCodeImageUrl, QRCodeGenerator.ECCLevel.Q);
             // Each QR module is drawn 5 pixels wide, so image size follows the QR version, not
             // qrWidth or qrHeight.
             var qrCodeImage = new Base64QRCode(qrCode).GetGraphic(5);
