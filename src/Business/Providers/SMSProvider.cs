@@ -24,7 +24,7 @@ namespace Zalrivel.MultifactorAuthentication.Business.Providers
 
         public SMSProvider
             (
-                Sitefinity.Utils.SMS.Interfaces.ITextSenderFactory textSenderFactory,
+                ITextSenderFactory textSenderFactory,
                 IUserDataRepository userDataRepo,
                 IPostedDataHelper postedDataHelper,
                 ISavedTokenValidator savedTokenValidator,
